@@ -1,0 +1,11 @@
+namespace Renlevex.Licensing
+{
+	enum LicenceContext : byte
+	{
+		Enterprise,
+		Evaluation,
+		Developer,
+		Server,
+		Application
+	}
+}
