@@ -147,7 +147,7 @@ namespace Renlevex.WebControls.Tests
 			Assert.Equal(new DateTime(2026, 4, 30, 13, 5, 0), changed.NewValue);
 			Assert.Equal(new DateTime(2026, 4, 30, 13, 5, 0), picker.Value);
 
-			// Seconds are not shown, so only they differing is no change.
+			// Seconds are not shown: a value that differs only in its seconds has not changed.
 			picker.Value = new DateTime(2026, 4, 30, 13, 5, 30);
 			Assert.False(Post(picker, "D=30&M=4&Y=2026&H=1&Mi=5&A=PM"));
 
