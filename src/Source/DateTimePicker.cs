@@ -1645,15 +1645,15 @@ namespace Renlevex.WebControls
 								if (AutoPostBack == true)
 									ddlSelect.Attributes.Add("onchange", this.Page.GetPostBackEventReference(this));;
 
-								int LibraryHourValue = _iDisplayHour24;
+								int SelectedHourValue = _iDisplayHour24;
 								int j = 0;
 								Int32 upperLimit;
 
 								if ( Element.Type == DateTimeElementType.Hour12 )
 								{
 									upperLimit = 12;
-									if ( LibraryHourValue >= 12 )
-										LibraryHourValue -= 12;
+									if ( SelectedHourValue >= 12 )
+										SelectedHourValue -= 12;
 								}
 								else
 									upperLimit = 24;
@@ -1672,7 +1672,7 @@ namespace Renlevex.WebControls
 										ddlSelect.Items.Add( new ListItem( i.ToString("00") , s));
 									else
 										ddlSelect.Items.Add( new ListItem( s, s));
-									if (i == LibraryHourValue)
+									if (i == SelectedHourValue)
 										ddlSelect.SelectedIndex = j;
 									j++;
 								}
