@@ -209,16 +209,16 @@ namespace Renlevex.WebControls
 
 		private class FormattedElement
 		{
-			private DateTimeElementType mYearMonthDayHourMinute;
+			private DateTimeElementType mType;
 			private DateTimeElementDisplayFormat mFormat;
 			public string PreceedingDelimiter;
 
 			public DateTimeElementType Type
 			{
-				get{ return mYearMonthDayHourMinute; }
+				get{ return mType; }
 				set
 				{
-					mYearMonthDayHourMinute = value;
+					mType = value;
 					Validate();
 				}
 			}
@@ -237,14 +237,14 @@ namespace Renlevex.WebControls
 				else
 					PreceedingDelimiter = asPreceedingDelimiter;
 				
-				mYearMonthDayHourMinute = Element;
+				mType = Element;
 
 				switch ( NumCharacters )
 				{
 					case 1 : mFormat = DateTimeElementDisplayFormat.OneDigitNumeral;break;
 					case 2 : mFormat = DateTimeElementDisplayFormat.TwoDigitNumeral;break;
 					case 3 : mFormat = DateTimeElementDisplayFormat.ThreeLetterAbbreviation;break;
-					case 4 : 	switch ( mYearMonthDayHourMinute )
+					case 4 : 	switch ( mType )
 								{
 									case DateTimeElementType.Month  : 
 										mFormat = DateTimeElementDisplayFormat.FullWord; 
@@ -267,13 +267,13 @@ namespace Renlevex.WebControls
 					PreceedingDelimiter = asPreceedingDelimiter;
 
 				mFormat = DesiredFormat;
-				mYearMonthDayHourMinute = Element;
+				mType = Element;
 				Validate();
 			}
 
 			private void SetDefaultFormat()
 			{
-				if ( mYearMonthDayHourMinute == DateTimeElementType.Year )
+				if ( mType == DateTimeElementType.Year )
 					mFormat = DateTimeElementDisplayFormat.FourDigitNumeral;
 				else
 					mFormat = DateTimeElementDisplayFormat.TwoDigitNumeral;
@@ -282,7 +282,7 @@ namespace Renlevex.WebControls
 
 			private void Validate()
 			{
-				switch ( mYearMonthDayHourMinute )
+				switch ( mType )
 				{
 					case DateTimeElementType.Month :	if ( mFormat == DateTimeElementDisplayFormat.FourDigitNumeral )
 															mFormat = DateTimeElementDisplayFormat.TwoDigitNumeral;
