@@ -75,7 +75,7 @@ namespace Renlevex.WebControls
 		private FormattedElements _Elements;
 		private Color _DropDownBackColour;
 		private short _DropDownTabIndex;
-		private string _Terminatingstring = "";
+		private string _TerminatingString = "";
 
 		private static string _YearPostFix 		= "Y";
 		private static string _MonthPostFix 	= "M";
@@ -629,7 +629,7 @@ namespace Renlevex.WebControls
 						}
 					}
 				if (StillReadingDelimiter)
-					_Terminatingstring = Delimiter.ToString();
+					_TerminatingString = Delimiter.ToString();
 
 				GetFormat().Validate();
 			}
@@ -1849,7 +1849,7 @@ namespace Renlevex.WebControls
 					}
 				}
 
-				output.Write(_Terminatingstring);
+				output.Write(_TerminatingString);
 
 				output.WriteLine();
 			}
