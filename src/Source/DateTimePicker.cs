@@ -500,10 +500,10 @@ namespace Renlevex.WebControls
 				InitialiseFormatFromString( Culture.DateTimeFormat.LongDatePattern );
 			else
 			{
-				Int32 oDSLen = DisplayFormat.Length;
-				if ( oDSLen == 0 )
+				Int32 DisplayFormatLength = DisplayFormat.Length;
+				if ( DisplayFormatLength == 0 )
 					InitialiseFormatFromString( Culture.DateTimeFormat.LongDatePattern );
-				else if ( oDSLen == 1 )
+				else if ( DisplayFormatLength == 1 )
 					InitialiseFormatFromString( GetFormatFromCharacterCode(DisplayFormat[0]) );
 				else
 					InitialiseFormatFromString( DisplayFormat );
@@ -568,12 +568,12 @@ namespace Renlevex.WebControls
 			else
 			{
 				char[] str = a_DisplayFormat.ToCharArray();
-				Int32 oUBnd = str.GetUpperBound(0);
+				Int32 LastIndex = str.GetUpperBound(0);
 				StringBuilder Delimiter = new StringBuilder("", 20);
 
 				bool StillReadingDelimiter = true;
 				bool WithinQuoteDelimiter = false;
-				for (Int32 i = 0; i <= oUBnd; i++)
+				for (Int32 i = 0; i <= LastIndex; i++)
 					if (StillReadingDelimiter) 
 						if (WithinQuoteDelimiter)
 							if (str[i] != '\'')
@@ -586,7 +586,7 @@ namespace Renlevex.WebControls
 							Delimiter.Append(Culture.DateTimeFormat.TimeSeparator);
 						else if (str[i] == '\\')
 						{
-							if (i < oUBnd)
+							if (i < LastIndex)
 							{
 								i++;
 								Delimiter.Append( str[i] );
@@ -609,7 +609,7 @@ namespace Renlevex.WebControls
 
 						while (true)
 						{
-							if (i < oUBnd)
+							if (i < LastIndex)
 								i++;
 							else
 								break;
@@ -621,7 +621,7 @@ namespace Renlevex.WebControls
 
 						GetFormat().Add( new FormattedElement ( FormatType, FormatCount, Delimiter.ToString() ) );
 						
-						if (i < oUBnd)
+						if (i < LastIndex)
 						{
 							Delimiter = new StringBuilder("", 25);
 							i--;
