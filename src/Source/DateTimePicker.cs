@@ -875,14 +875,14 @@ namespace Renlevex.WebControls
 				_ClientValidateScriptOn = -1;
 				if (IsEditable)
 				{
-					bool LicenceAndSiteOK = false;
+					bool IsDesignMode = false;
 					if (Site != null)
 					{
 						if ( Site.DesignMode )
-							LicenceAndSiteOK = true;
+							IsDesignMode = true;
 					}
 
-					if ( !LicenceAndSiteOK )
+					if ( !IsDesignMode )
 					{
 						try
 						{
