@@ -768,8 +768,7 @@ namespace Renlevex.WebControls
 				else
 				{
 					DateTime step = value;
-					int intervalStep=0;
-					intervalStep = GetMinuteSecondStep ( DateTimeElementType.Second  );
+					int intervalStep = GetMinuteSecondStep ( DateTimeElementType.Second  );
 					if ( intervalStep != 1 )
 					{
 						Int32 intervalRemainder;
@@ -1729,8 +1728,7 @@ namespace Renlevex.WebControls
 									ddlSelect.Items.Add( new ListItem(Element.FormatString(), "") );
 									j++;
 								}
-								int intervalStep=0;
-								intervalStep = GetMinuteSecondStep ( DateTimeElementType.Minute  );
+								int intervalStep = GetMinuteSecondStep ( DateTimeElementType.Minute  );
 								for (i = 0; i <= 59; i+=intervalStep)
 								{
 									String s = i.ToString();
@@ -1771,8 +1769,7 @@ namespace Renlevex.WebControls
 									ddlSelect.Items.Add( new ListItem(Element.FormatString(), "") );
 									j++;
 								}
-								int intervalStep=0;
-								intervalStep = GetMinuteSecondStep ( DateTimeElementType.Second  );
+								int intervalStep = GetMinuteSecondStep ( DateTimeElementType.Second  );
 								for (i = 0; i <= 59; i+=intervalStep)
 								{
 									String s = i.ToString();
